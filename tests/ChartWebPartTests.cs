@@ -57,6 +57,7 @@ namespace ValleTro.SharePoint.Tests
 
             page = page.Select("ddlLists", "Sales").PostBack("ddlLists");
             Assert.Equal(new[] { "All Items", "Regions" }, page.Options("ddlViews"));
+            Assert.Equal("Regions", page.Selected("ddlViews"));
             Assert.Equal(new[] { "Amount (USD)", "Region", "Title", "Units", "Weight" }, page.Options("ddlLabelColumns"));
             Assert.Equal(new[] { "Amount (USD)", "Units", "Weight" }, page.Options("ddlSeriesColumns"));
             Assert.False(page.Shows("cellGroupBy"));

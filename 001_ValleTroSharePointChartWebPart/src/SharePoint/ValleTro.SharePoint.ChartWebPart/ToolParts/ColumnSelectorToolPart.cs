@@ -297,6 +297,7 @@ namespace ValleTro.SharePoint.WebParts.ToolParts
                 dropdownList.DataTextField = "Text";
                 dropdownList.DataValueField = "Value";
                 dropdownList.DataBind();
+                dropdownList.SelectedIndex = data.FindIndex(delegate(ListItem item) { return item.Selected; });
             }
         }
         #endregion
