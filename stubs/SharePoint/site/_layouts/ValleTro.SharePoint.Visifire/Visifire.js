@@ -1,9 +1,6 @@
 // Stand-in for the Visifire Silverlight renderer: writes the chart's data points, label and value, as a list.
 function Visifire(xap, id, width, height) {
-    this.xap = xap;
     this.id = id;
-    this.width = width;
-    this.height = height;
 }
 
 Visifire.prototype.setDataXml = function (dataXml) {
