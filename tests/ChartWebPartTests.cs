@@ -9,6 +9,7 @@ namespace ValleTro.SharePoint.Tests
     public class ChartWebPartTests : IClassFixture<ServeFixture>
     {
         #region Private Members
+        private static readonly string[] _unitsByTitle = { "Order 1=3", "Order 2=5", "Order 3=2" };
         private readonly ServeFixture _serve;
         #endregion
 
@@ -23,13 +24,18 @@ namespace ValleTro.SharePoint.Tests
                 .PostBack("chkUseLabelAsSeries");
         }
 
+        private WebPartPage ApplyUnitsByTitle(string view)
+        {
+            return OpenSales(false).Select("ddlViews", view).Select("ddlLabelColumns", "Title")
+                .Select("ddlSeriesColumns", "Units").Ok();
+        }
+
         [Fact]
         public void Apply_ChartsTheItemsOfTheView()
         {
-            WebPartPage page = OpenSales(false).Select("ddlViews", "All Items").Select("ddlLabelColumns", "Title")
-                .Select("ddlSeriesColumns", "Units").Ok();
+            WebPartPage page = ApplyUnitsByTitle("All Items");
 
-            Assert.Equal(new[] { "Order 1=3", "Order 2=5", "Order 3=2" }, page.Points);
+            Assert.Equal(_unitsByTitle, page.Points);
             Assert.Contains("<script src=\"/_layouts/ValleTro.SharePoint.Visifire/Visifire.js\"", page.Html);
             Assert.Contains("<div id='ChartWebPart1' align='center'><script", page.Html);
             Assert.Contains("RenderAs=\"Column\"", page.Html);
@@ -73,9 +79,8 @@ namespace ValleTro.SharePoint.Tests
         [Fact]
         public void Apply_Again_ReplacesTheCachedChart()
         {
-            WebPartPage page = OpenSales(false).Select("ddlViews", "All Items").Select("ddlLabelColumns", "Title")
-                .Select("ddlSeriesColumns", "Units").Ok();
-            Assert.Equal(new[] { "Order 1=3", "Order 2=5", "Order 3=2" }, WebPartPage.Open(_serve.Url).Points);
+            WebPartPage page = ApplyUnitsByTitle("All Items");
+            Assert.Equal(_unitsByTitle, WebPartPage.Open(_serve.Url).Points);
 
             page.Select("ddlSeriesColumns", "Weight").Ok();
             Assert.Equal(new[] { "Order 1=1.5", "Order 2=2", "Order 3=0.5" }, WebPartPage.Open(_serve.Url).Points);
@@ -101,15 +106,13 @@ namespace ValleTro.SharePoint.Tests
         [Fact]
         public void Apply_Errors_AreShownOnThePage()
         {
-            WebPartPage page = OpenSales(false).Select("ddlViews", "All Items").Select("ddlLabelColumns", "Title")
-                .Select("ddlSeriesColumns", "Units").Ok();
+            WebPartPage page = ApplyUnitsByTitle("All Items");
 
             page = page.Select("ddlLists", "Contacts").PostBack("ddlLists").Ok();
             Assert.Equal(new[] { "Error applying property changes." }, page.Errors);
-            Assert.Equal(new[] { "Order 1=3", "Order 2=5", "Order 3=2" }, WebPartPage.Open(_serve.Url).Points);
+            Assert.Equal(_unitsByTitle, WebPartPage.Open(_serve.Url).Points);
 
-            page = OpenSales(false).Select("ddlViews", "Regions").Select("ddlLabelColumns", "Title")
-                .Select("ddlSeriesColumns", "Units").Ok();
+            page = ApplyUnitsByTitle("Regions");
             Assert.Equal(new[] { new WebParts.NoListViewColumnException().Message }, page.Errors);
             Assert.Empty(page.Points);
         }
