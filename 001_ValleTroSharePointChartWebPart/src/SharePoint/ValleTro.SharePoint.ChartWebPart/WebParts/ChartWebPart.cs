@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -38,7 +39,7 @@ namespace ValleTro.SharePoint.WebParts
         }
 
         /// <summary>
-        /// Key under which this instance caches its chart data points.
+        /// Key under which this instance caches its chart data points, one entry per user.
         /// </summary>
         internal string CacheKey
         {
@@ -102,7 +103,8 @@ namespace ValleTro.SharePoint.WebParts
         }
 
         /// <summary>
-        /// Returns the chart HTML for the selection, its data points cached under CacheKey.
+        /// Returns the chart HTML for the selection, its data points cached under CacheKey for the current user,
+        /// as the items that a user reads are trimmed to that user's rights.
         /// </summary>
         string GetChartHtml()
         {
@@ -110,15 +112,22 @@ namespace ValleTro.SharePoint.WebParts
             {
                 return NO_SELECTION_TEXT;
             }
-            string dataPoints = CacheManager.Instance.Get(CacheKey) as string;
-            if (dataPoints == null)
+            ConcurrentDictionary<string, string> dataPointsByUser =
+                CacheManager.Instance.Get(CacheKey) as ConcurrentDictionary<string, string>;
+            if (dataPointsByUser == null)
+            {
+                dataPointsByUser = new ConcurrentDictionary<string, string>();
+                CacheManager.Instance.Add(CacheKey, dataPointsByUser);
+            }
+            string dataPoints;
+            if (!dataPointsByUser.TryGetValue(Context.User.Identity.Name, out dataPoints))
             {
                 using (StringReader stringReader = new StringReader(_columnSelectorXml))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(ColumnSelector));
                     dataPoints = GetDataPoints((ColumnSelector)serializer.Deserialize(stringReader));
                 }
-                CacheManager.Instance.Add(CacheKey, dataPoints);
+                dataPointsByUser[Context.User.Identity.Name] = dataPoints;
             }
             return new Chart().GetVisifireHTML(Chart.ChartTypes.Column, new Chart.ChartParameters(ClientID), dataPoints);
         }
