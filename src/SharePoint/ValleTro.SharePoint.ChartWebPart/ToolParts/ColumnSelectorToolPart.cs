@@ -342,7 +342,7 @@ namespace ValleTro.SharePoint.WebParts.ToolParts
             _parent = _container;
         }
 
-        void CreateConrols()
+        void CreateControls()
         {
             //list
             ddlLists = new DropDownList();
@@ -478,7 +478,7 @@ namespace ValleTro.SharePoint.WebParts.ToolParts
         protected override void CreateChildControls()
         {
             CreateContainer();
-            CreateConrols();
+            CreateControls();
 
             Controls.Add(_parent);
             ChildControlsCreated = true;
